@@ -41,7 +41,7 @@ namespace TestDBConnection
 
             try
             {
-                connectionString = "Server=tcp:signals-db.example,1433;Initial Catalog=MoeDatabase;Persist Security Info=False;User ID=<db-user>;Password=<db-password>;MultipleActiveResultSets=False;Encrypt=True;TrustServerCertificate=False;Connection Timeout=30;";
+                connectionString = Environment.GetEnvironmentVariable("SIGNALS_DB") ?? "Server=tcp:signals-db.example,1433;Initial Catalog=MoeDatabase;Persist Security Info=False;User ID=<db-user>;Password=<db-password>;MultipleActiveResultSets=False;Encrypt=True;TrustServerCertificate=False;Connection Timeout=30;";
                 connection.ConnectionString = connectionString;
                 connection.Open();
                 adapter = new SqlDataAdapter(sql, connection);
